@@ -84,19 +84,19 @@ namespace PauseInMultiplayer
             var m = Regex.Match(message, pattern, RegexOptions.Compiled);
             if (!m.Success || m.Groups.Count < 3)
                 return null;
-            GameObject formsu = null;
-            foreach (var z in NetworkUser.readOnlyInstancesList)
+            GameObject senderObject = null;
+            foreach (var user in NetworkUser.readOnlyInstancesList)
             {
-                if (z.userName != m.Groups[1].Value.Trim())
+                if (user.userName != m.Groups[1].Value.Trim())
                     continue;
-                formsu = z.gameObject;
+                senderObject = user.gameObject;
                 break;
             }
-            if (formsu == null)
+            if (senderObject == null)
                 return null;
             return new Chat.UserChatMessage
             {
-                sender = formsu,
+                sender = senderObject,
                 text = m.Groups[2].Value.Trim()
             };
         }
