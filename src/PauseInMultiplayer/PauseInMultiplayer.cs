@@ -113,7 +113,7 @@ namespace PauseInMultiplayer
                 if (userMessage == null)
                     return;
 
-                if ((userMessage.text.ToLower() == "plspause" || userMessage.text.ToLower() == "plzpause") && userMessage.text != null && NetworkServer.active && !isStagedBlocked())
+                if ((userMessage.text.ToLower() == "plspause" || userMessage.text.ToLower() == "plzpause") && userMessage.text != null && NetworkServer.active && !isStageBlocked())
                 {
                     var sender = userMessage.sender.GetComponent<NetworkUser>();
                     bool admin = NetworkUser.readOnlyInstancesList[0].userName == sender.userName;
@@ -134,7 +134,7 @@ namespace PauseInMultiplayer
 
 
                 }
-                else if ((userMessage.text.ToLower() == "plspause" || userMessage.text.ToLower() == "plzpause") && isStagedBlocked())
+                else if ((userMessage.text.ToLower() == "plspause" || userMessage.text.ToLower() == "plzpause") && isStageBlocked())
                 {
                     AddChatMessage("Cannot <color=red>pause</color> in this realm.");
                 }
@@ -350,7 +350,7 @@ namespace PauseInMultiplayer
             return true;
 
         }
-        bool isStagedBlocked()
+        bool isStageBlocked()
         {
             switch (SceneManager.GetActiveScene().name)
             {
