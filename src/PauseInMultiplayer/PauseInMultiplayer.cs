@@ -150,30 +150,30 @@ namespace PauseInMultiplayer
             StartCoroutine(AddHelperMessage(message, time));
         }
 
-        void freezeTime(bool enableFunc)
+        void freezeTime(bool isEnabled)
         {
-            isGamePaused = enableFunc;
-            freezeMonsters(enableFunc);
+            isGamePaused = isEnabled;
+            freezeMonsters(isEnabled);
 
 
             if (isMainStage())
             {
-                blockTeleporterCharging(enableFunc);
+                blockTeleporterCharging(isEnabled);
                 if (LockInteractablesOnPause.Value)
                 {
-                    lockInteractables(enableFunc);
+                    lockInteractables(isEnabled);
                 }
             }
 
 
             if (FreezePlayersOnPause.Value)
             {
-                freezePlayers(enableFunc);
+                freezePlayers(isEnabled);
             }
 
             if (DisableRegenOnPause.Value)
             {
-                blockHealing(enableFunc);
+                blockHealing(isEnabled);
             }
         }
         void lockInteractables(bool isEnabled)
